@@ -88,7 +88,7 @@ namespace Ingenious.MailLibrary
             logger.strLogFileName = logfilename;
             // Only errors are written until SetLogLevel lowers the level; the protocol trace is
             // logged at the debug level.
-            logger.logLevel = LogLevel.Error;
+            logger.logLevel = LogLevel.ERROR;
         }
 
         /// <summary>ログレベル設定</summary>
@@ -131,14 +131,14 @@ namespace Ingenious.MailLibrary
                 // SMTP and STARTTLS both begin in plain text; STARTTLS upgrades only after EHLO.
                 if ((smtpProtocol == SmtpProtocol.SMTP) || (smtpProtocol == SmtpProtocol.STARTTLS))
                 {
-                    logger.write(LogLevel.Dubug, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), "Protocol is a SMTP or STARTTLS.");
+                    logger.write(LogLevel.DEBUG, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), "Protocol is a SMTP or STARTTLS.");
 
                     _blnEnableSSL = false;
                     Connect();
                 }
                 else if (smtpProtocol == SmtpProtocol.SMTPS)
                 {
-                    logger.write(LogLevel.Dubug, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), "Protocol is a SMTPS.");
+                    logger.write(LogLevel.DEBUG, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), "Protocol is a SMTPS.");
 
                     // For SMTPS the TLS handshake runs before anything is read, so the banner and
                     // all later replies travel over the SslStream.
@@ -149,8 +149,8 @@ namespace Ingenious.MailLibrary
                     StartTLS(_tcpClient, strHeloName, strSmtpServer);
                 }
 
-                // Order follows the protocol: banner, EHLO, optional STARTTLS, optional AUTH, MAIL
-                // FROM, one RCPT TO per recipient, DATA, QUIT.
+                // Order follows the protocol: banner, EHLO, optional STARTTLS and a new EHLO,
+                // optional AUTH, MAIL FROM, one RCPT TO per recipient, DATA, QUIT.
                 ReceiveBannerMessage();
                 SendHeloCommand(strHeloName);
 
@@ -160,6 +160,8 @@ namespace Ingenious.MailLibrary
                     // The flag is set before StartTLS because StartTLS throws when it is false.
                     _blnEnableSSL = true;
                     StartTLS(_tcpClient, strHeloName, strSmtpServer);
+                    // After the handshake the server forgets the first EHLO (RFC 3207).
+                    SendHeloCommand(strHeloName);
                 }
 
                 if (AuthMethod != SmtpAuthMethod.None)
@@ -182,7 +184,7 @@ namespace Ingenious.MailLibrary
             }
             catch (SmtpClientException sce)
             {
-                logger.write(LogLevel.Error, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), sce.Message);
+                logger.write(LogLevel.ERROR, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), sce.Message);
 
                 Close();
 
@@ -228,13 +230,13 @@ namespace Ingenious.MailLibrary
             // receive uses.
             if (_blnEnableSSL != true)
             {
-                logger.write(LogLevel.Error, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), Ingenious.MailLibrary.Properties.Resources.ERROR_DISABLE_SSL);
+                logger.write(LogLevel.ERROR, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), Ingenious.MailLibrary.Properties.Resources.ERROR_DISABLE_SSL);
                 throw new SmtpClientException(Ingenious.MailLibrary.Properties.Resources.ERROR_DISABLE_SSL);
             }
 
             if (tcpClient == null)
             {
-                logger.write(LogLevel.Error, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), Ingenious.MailLibrary.Properties.Resources.ERROR_NOT_CONNECT_SERVER);
+                logger.write(LogLevel.ERROR, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), Ingenious.MailLibrary.Properties.Resources.ERROR_NOT_CONNECT_SERVER);
                 throw new SmtpClientException(Ingenious.MailLibrary.Properties.Resources.ERROR_NOT_CONNECT_SERVER);
             }
 
@@ -246,7 +248,7 @@ namespace Ingenious.MailLibrary
             }
             catch (Exception e)
             {
-                logger.write(LogLevel.Error, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), e.Message);
+                logger.write(LogLevel.ERROR, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), e.Message);
                 throw new SmtpClientException(Ingenious.MailLibrary.Properties.Resources.ERROR_SSL_CREATE_STREAM);
             }
 
@@ -261,8 +263,8 @@ namespace Ingenious.MailLibrary
             }
             catch (AuthenticationException e)
             {
-                logger.write(LogLevel.Error, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), e.Message);
-                logger.write(LogLevel.Error, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), Ingenious.MailLibrary.Properties.Resources.ERROR_SSL_AUTHENTICATION);
+                logger.write(LogLevel.ERROR, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), e.Message);
+                logger.write(LogLevel.ERROR, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), Ingenious.MailLibrary.Properties.Resources.ERROR_SSL_AUTHENTICATION);
                 // A failed handshake closes the socket before throwing, so the connection is
                 // already gone when SendMail calls Close.
                 _tcpClient.Close();
@@ -286,13 +288,13 @@ namespace Ingenious.MailLibrary
                 case SslPolicyErrors.None:
                     return true;
                 case SslPolicyErrors.RemoteCertificateChainErrors:
-                    logger.write(LogLevel.Error, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), "RemoteCertificateChainErrors");
+                    logger.write(LogLevel.ERROR, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), "RemoteCertificateChainErrors");
                     return false;
                 case SslPolicyErrors.RemoteCertificateNameMismatch:
-                    logger.write(LogLevel.Error, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), "RemoteCertificateNameMismatch");
+                    logger.write(LogLevel.ERROR, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), "RemoteCertificateNameMismatch");
                     return false;
                 case SslPolicyErrors.RemoteCertificateNotAvailable:
-                    logger.write(LogLevel.Error, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), "RemoteCertificateNotAvailable");
+                    logger.write(LogLevel.ERROR, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), "RemoteCertificateNotAvailable");
                     return false;
                 default:
                     return false;
@@ -304,7 +306,7 @@ namespace Ingenious.MailLibrary
         {
             if (_tcpClient == null)
             {
-                logger.write(LogLevel.Error, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), Ingenious.MailLibrary.Properties.Resources.ERROR_NULL_OBJECT_TCPCLIENT);
+                logger.write(LogLevel.ERROR, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), Ingenious.MailLibrary.Properties.Resources.ERROR_NULL_OBJECT_TCPCLIENT);
                 throw new SmtpClientException(Ingenious.MailLibrary.Properties.Resources.ERROR_NULL_OBJECT_TCPCLIENT);
             }
 
@@ -354,11 +356,11 @@ namespace Ingenious.MailLibrary
 
             if (_strReceivedMessage.Substring(_strReceivedMessage.Length - 2).Equals("\r\n"))
             {
-                logger.write(LogLevel.Dubug, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), _strReceivedMessage.Remove(_strReceivedMessage.Length - 2));
+                logger.write(LogLevel.DEBUG, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), _strReceivedMessage.Remove(_strReceivedMessage.Length - 2));
             }
             else
             {
-                logger.write(LogLevel.Dubug, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), _strReceivedMessage);
+                logger.write(LogLevel.DEBUG, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), _strReceivedMessage);
             }
         }
 
@@ -369,9 +371,9 @@ namespace Ingenious.MailLibrary
             int intBytes = -1;
 
             string[] lines = null;
-            // Reads whole chunks until the text after the last CR or LF no longer starts with
-            // "digits-". A complete reply ends in CRLF, so the last split item is then empty and
-            // ends the loop.
+            // Reads whole chunks until the text ends in CRLF and its last complete line no longer
+            // starts with "digits-", as ReceiveData does. A chunk may end after a "250-..."
+            // continuation line, so the reply goes on in the next chunk. End of stream also stops it.
             do
             {
                 intBytes = sslStream.Read(bytData, 0, bytData.Length);
@@ -379,19 +381,19 @@ namespace Ingenious.MailLibrary
                 char[] chData = new char[decoder.GetCharCount(bytData, 0, intBytes)];
                 decoder.GetChars(bytData, 0, intBytes, chData, 0);
                 sbBuilder.Append(chData);
-                lines = sbBuilder.ToString().Split(new char[] { '\r', '\n' });
-            } while (Regex.IsMatch(lines[lines.Length - 1], @"^\d+-"));
+                lines = sbBuilder.ToString().Split(new string[] { "\r\n" }, StringSplitOptions.None);
+            } while (intBytes > 0 && (lines[lines.Length - 1].Length > 0 || Regex.IsMatch(lines[lines.Length - 2], @"^\d+-")));
 
             _strReceivedMessage = sbBuilder.ToString();
             _intReceivedCode = int.Parse(_strReceivedMessage.Substring(0, 3));
 
             if (_strReceivedMessage.Substring(_strReceivedMessage.Length - 2).Equals("\r\n"))
             {
-                logger.write(LogLevel.Dubug, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), _strReceivedMessage.Remove(_strReceivedMessage.Length - 2));
+                logger.write(LogLevel.DEBUG, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), _strReceivedMessage.Remove(_strReceivedMessage.Length - 2));
             }
             else
             {
-                logger.write(LogLevel.Dubug, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), _strReceivedMessage);
+                logger.write(LogLevel.DEBUG, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), _strReceivedMessage);
             }
         }
 
@@ -403,15 +405,15 @@ namespace Ingenious.MailLibrary
             // blnHideLog masks credentials in the log as "********".
             if (blnHideLog)
             {
-                logger.write(LogLevel.Dubug, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), "********");
+                logger.write(LogLevel.DEBUG, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), "********");
             }
             else if (strSendMessageData.Substring(strSendMessageData.Length - 2).Equals("\r\n"))
             {
-                logger.write(LogLevel.Dubug, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), strSendMessageData.Remove(strSendMessageData.Length - 2));
+                logger.write(LogLevel.DEBUG, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), strSendMessageData.Remove(strSendMessageData.Length - 2));
             }
             else
             {
-                logger.write(LogLevel.Dubug, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), strSendMessageData);
+                logger.write(LogLevel.DEBUG, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), strSendMessageData);
             }
         }
 
@@ -424,15 +426,15 @@ namespace Ingenious.MailLibrary
 
             if (blnHideLog)
             {
-                logger.write(LogLevel.Dubug, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), "********");
+                logger.write(LogLevel.DEBUG, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), "********");
             }
             else if (strSendMessageData.Substring(strSendMessageData.Length - 2).Equals("\r\n"))
             {
-                logger.write(LogLevel.Dubug, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), strSendMessageData.Remove(strSendMessageData.Length - 2));
+                logger.write(LogLevel.DEBUG, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), strSendMessageData.Remove(strSendMessageData.Length - 2));
             }
             else
             {
-                logger.write(LogLevel.Dubug, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), strSendMessageData);
+                logger.write(LogLevel.DEBUG, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), strSendMessageData);
             }
         }
 
