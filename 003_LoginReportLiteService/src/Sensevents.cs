@@ -114,14 +114,14 @@ namespace LoginReportLiteService
             /// </summary>
             public SensLogonEventHandler()
             {
-                // ApplicationBase ends with a directory separator, so both the config and log
-                // paths are plain concatenations.
+                // Under mono-service ApplicationBase has no trailing separator, so the paths are
+                // built with Path.Combine.
                 string strApplicationBase = AppDomain.CurrentDomain.SetupInformation.ApplicationBase;
-                strConfigFileName = strApplicationBase + "config.xml";
+                strConfigFileName = System.IO.Path.Combine(strApplicationBase, "config.xml");
                 funcLib = new FunctionLibrary();
                 xmlLoginReportLiteConfig xmlData = funcLib.ReadConfig<xmlLoginReportLiteConfig>(strConfigFileName);
                 // ログの初期化
-                string strLogFile = strApplicationBase + "Logs\\LoginReportLite.log";
+                string strLogFile = System.IO.Path.Combine(strApplicationBase, "Logs\\LoginReportLite.log");
                 logger = new Ingenious.LoggerLibrary.Logger();
                 logger.strLogFileName = strLogFile;
                 logger.logLevel = xmlData.config.eumSystemlogLevel;
@@ -314,7 +314,7 @@ namespace LoginReportLiteService
                     sb.Append("ConnectState: " + arg.strConnectState + "\r\n");
                     System.Diagnostics.EventLog.WriteEntry("LoginReportLite", sb.ToString(),
                         System.Diagnostics.EventLogEntryType.Information,
-                         (int)SensLogonEventType.DisplayUnLock);
+                         (int)SensLogonEventType.StartScreenSaver);
                 }
                 // イベントファイル出力要求がある場合
                 if ((xmlData.config.intNotificationMethod & 4) != 0)
@@ -381,7 +381,7 @@ namespace LoginReportLiteService
                     sb.Append("ConnectState: " + arg.strConnectState + "\r\n");
                     System.Diagnostics.EventLog.WriteEntry("LoginReportLite", sb.ToString(),
                         System.Diagnostics.EventLogEntryType.Information,
-                         (int)SensLogonEventType.DisplayUnLock);
+                         (int)SensLogonEventType.StopScreenSaver);
                 }
                 // イベントファイル出力要求がある場合
                 if ((xmlData.config.intNotificationMethod & 4) != 0)
@@ -436,11 +436,11 @@ namespace LoginReportLiteService
             public SensLogon2EventHandler()
             {
                 string strApplicationBase = AppDomain.CurrentDomain.SetupInformation.ApplicationBase;
-                strConfigFileName = strApplicationBase + "config.xml";
+                strConfigFileName = System.IO.Path.Combine(strApplicationBase, "config.xml");
                 funcLib = new FunctionLibrary();
                 xmlLoginReportLiteConfig xmlData = funcLib.ReadConfig<xmlLoginReportLiteConfig>(strConfigFileName);
                 // ログの初期化
-                string strLogFile = strApplicationBase + "Logs\\LoginReportLite.log";
+                string strLogFile = System.IO.Path.Combine(strApplicationBase, "Logs\\LoginReportLite.log");
                 logger = new Ingenious.LoggerLibrary.Logger();
                 logger.strLogFileName = strLogFile;
                 logger.logLevel = xmlData.config.eumSystemlogLevel;
@@ -557,7 +557,7 @@ namespace LoginReportLiteService
                     sb.Append("ConnectState: " + arg.strConnectState + "\r\n");
                     System.Diagnostics.EventLog.WriteEntry("LoginReportLite", sb.ToString(),
                         System.Diagnostics.EventLogEntryType.Information,
-                         (int)SensLogonEventType.Logon);
+                         (int)SensLogonEventType.Logoff);
                 }
                 // イベントファイル出力要求がある場合
                 if ((xmlData.config.intNotificationMethod & 4) != 0)
@@ -624,7 +624,7 @@ namespace LoginReportLiteService
                     sb.Append("ConnectState: " + arg.strConnectState + "\r\n");
                     System.Diagnostics.EventLog.WriteEntry("LoginReportLite", sb.ToString(),
                         System.Diagnostics.EventLogEntryType.Information,
-                         (int)SensLogonEventType.Logon);
+                         (int)SensLogonEventType.SessionDisconnect);
                 }
                 // イベントファイル出力要求がある場合
                 if ((xmlData.config.intNotificationMethod & 4) != 0)
@@ -642,7 +642,7 @@ namespace LoginReportLiteService
                     }
                     else
                     {
-                        logger.write(Ingenious.LoggerLibrary.LogLevel.DEBUG
+                        logger.write(Ingenious.LoggerLibrary.LogLevel.ERROR
                         , funcLib.GetCurrentFunctionInfo(System.Reflection.MethodInfo.GetCurrentMethod())
                         , "Failed in the email transmission.");
                     }
@@ -691,7 +691,7 @@ namespace LoginReportLiteService
                     sb.Append("ConnectState: " + arg.strConnectState + "\r\n");
                     System.Diagnostics.EventLog.WriteEntry("LoginReportLite", sb.ToString(),
                         System.Diagnostics.EventLogEntryType.Information,
-                         (int)SensLogonEventType.Logon);
+                         (int)SensLogonEventType.SessionReconnect);
                 }
                 // イベントファイル出力要求がある場合
                 if ((xmlData.config.intNotificationMethod & 4) != 0)
@@ -709,7 +709,7 @@ namespace LoginReportLiteService
                     }
                     else
                     {
-                        logger.write(Ingenious.LoggerLibrary.LogLevel.DEBUG
+                        logger.write(Ingenious.LoggerLibrary.LogLevel.ERROR
                         , funcLib.GetCurrentFunctionInfo(System.Reflection.MethodInfo.GetCurrentMethod())
                         , "Failed in the email transmission.");
                     }

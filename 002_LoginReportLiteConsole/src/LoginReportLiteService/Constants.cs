@@ -18,7 +18,7 @@ namespace LoginReportLiteService
         public const string DEFAULT_SMTPMAIL_SERVER = "smtp.example.jp";
         public const int DEFAULT_SMTPMAIL_PORT = 587;
         public const SmtpProtocol DEFAULT_SMTPMAIL_PROTOCOL = SmtpProtocol.SMTP;
-        public const SmtpAuthMethod DEFAULT_SMTPMAIL_AUTHMETHOD = SmtpAuthMethod.PLAIN;
+        public const SmtpAuthMethod DEFAULT_SMTPMAIL_AUTHMETHOD = SmtpAuthMethod.Plain;
         public const string DEFAULT_SMTPMAIL_AUTH_USERNAME = "user@example.jp";
         public const string DEFAULT_SMTPMAIL_AUTH_PASSWORD = "password";
         public const string DEFAULT_SMTPMAIL_SENDER = "user@example.jp";

@@ -21,8 +21,8 @@ namespace LoginReportLiteService
         public FunctionLibrary()
         {
             string strBasePath = AppDomain.CurrentDomain.SetupInformation.ApplicationBase;
-            m_strConfigFileName = strBasePath + Constants.DEFAULT_CONFIG_FILENAME;
-            m_strSystemLogFileName = strBasePath + "Logs\\" + Constants.DEFAULT_SYSTEMLOG_FILENAME;
+            m_strConfigFileName = Path.Combine(strBasePath, Constants.DEFAULT_CONFIG_FILENAME);
+            m_strSystemLogFileName = Path.Combine(strBasePath, "Logs\\" + Constants.DEFAULT_SYSTEMLOG_FILENAME);
 
             logger = new Logger();
             logger.strLogFileName = m_strSystemLogFileName;
@@ -374,12 +374,15 @@ namespace LoginReportLiteService
             client.SetLogLevel(config.config.eumSystemlogLevel);
             client.strSmtpServer = config.smtpMailConfig.strSmtpServer;
             client.intSmtpPort = config.smtpMailConfig.intSmtpPort;
+            client.smtpProtocol = config.smtpMailConfig.smtpProtocol;
             client.AuthMethod = config.smtpMailConfig.smtpAuthMethod;
             client.strAuthUserName = config.smtpMailConfig.strSmtpAuthUser;
             client.strAuthPassword = config.smtpMailConfig.strSmtpAuthPassword;
             try
             {
-                client.SendMail(msg);
+                // SendMail has logged the server's reply and closed the connection.
+                if (!client.SendMail(msg))
+                    return false;
                 logger.write(LogLevel.DEBUG, GetCurrentFunctionInfo(MethodBase.GetCurrentMethod()), "Sended Mail");
             }
             catch (Exception e)
