@@ -29,20 +29,30 @@ namespace LoginReportLite.Tests
         /// <summary>Sets the method and event bits and the mail server; returns a new event file and event log folder.</summary>
         public static string Configure(int method, int events, out string eventLog, int port = 0, SmtpProtocol protocol = SmtpProtocol.SMTP, string password = SmtpTestServer.Password)
         {
-            var fl = new FunctionLibrary();
-            var config = fl.ReadConfig<xmlLoginReportLiteConfig>(ConfigFile);
-            config.config.intNotificationMethod = method;
-            config.config.intNotificationEvent = events;
-            config.eventLogConfig.strEventLogFileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".log");
-            config.smtpMailConfig.strSmtpServer = "localhost";
-            config.smtpMailConfig.intSmtpPort = port;
-            config.smtpMailConfig.smtpProtocol = protocol;
-            config.smtpMailConfig.strSmtpAuthUser = SmtpTestServer.User;
-            config.smtpMailConfig.strSmtpAuthPassword = password;
-            fl.WriteConfig(config, ConfigFile);
+            var config = Change(c =>
+            {
+                c.config.intNotificationMethod = method;
+                c.config.intNotificationEvent = events;
+                c.eventLogConfig.strEventLogFileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".log");
+                c.eventLogConfig.strEventLogDemiliter = ",";
+                c.smtpMailConfig.strSmtpServer = "localhost";
+                c.smtpMailConfig.intSmtpPort = port;
+                c.smtpMailConfig.smtpProtocol = protocol;
+                c.smtpMailConfig.strSmtpAuthUser = SmtpTestServer.User;
+                c.smtpMailConfig.strSmtpAuthPassword = password;
+            });
             eventLog = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
             Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + eventLog);
             return config.eventLogConfig.strEventLogFileName;
+        }
+
+        public static xmlLoginReportLiteConfig Change(Action<xmlLoginReportLiteConfig> change)
+        {
+            var fl = new FunctionLibrary();
+            var config = fl.ReadConfig<xmlLoginReportLiteConfig>(ConfigFile);
+            change(config);
+            fl.WriteConfig(config, ConfigFile);
+            return config;
         }
 
         /// <summary>The entries Mono wrote for EventLog.WriteEntry, oldest first.</summary>

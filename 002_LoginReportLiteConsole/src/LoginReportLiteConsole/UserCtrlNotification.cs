@@ -33,13 +33,13 @@ namespace LoginReportLiteConsole
             // ログレベルを設定
             fl.SetLogLevel(LogLevel.ERROR);
 
-            // ApplicationBase ends with a directory separator, so the file names are appended
-            // directly.
+            // ApplicationBase may end without a directory separator, so the paths are built with
+            // Path.Combine.
             string strCurrentPath = AppDomain.CurrentDomain.SetupInformation.ApplicationBase;
-            strConfigFileName = strCurrentPath + "config.xml";
+            strConfigFileName = System.IO.Path.Combine(strCurrentPath, "config.xml");
 
             // ログファイルフルパス
-            string strLogFileFullName = strCurrentPath + @"Logs\LoginReportLiteConsole.log";
+            string strLogFileFullName = System.IO.Path.Combine(strCurrentPath, @"Logs\LoginReportLiteConsole.log");
 
             // ログ生成初期化
             logger = new Logger();
@@ -163,11 +163,11 @@ namespace LoginReportLiteConsole
             {
                 cmbSystemLogLevel.SelectedIndex = 0;
             }
-            else if (systemLogLevel == LogLevel.INFORMATION)
+            else if (systemLogLevel == LogLevel.INFO)
             {
                 cmbSystemLogLevel.SelectedIndex = 1;
             }
-            else if (systemLogLevel == LogLevel.WARNING)
+            else if (systemLogLevel == LogLevel.WARN)
             {
                 cmbSystemLogLevel.SelectedIndex = 2;
             }
