@@ -150,14 +150,11 @@ namespace LoginReportLite.Tests
         [Fact]
         public void EventWithItsBitOffReportsNothing()
         {
-            using (var server = new SmtpTestServer("smtp"))
-            {
-                string eventLog;
-                string file = Service.Configure(1 | 2 | 4, 255 & ~2, out eventLog, server.Port);
-                Sens.Publish("DisplayUnlock CONTOSO\\alice");
-                Assert.Empty(Service.EventLogEntries(eventLog));
-                Assert.False(File.Exists(file));
-            }
+            string eventLog;
+            string file = Service.Configure(1 | 4, 255 & ~2, out eventLog);
+            Sens.Publish("DisplayUnlock CONTOSO\\alice");
+            Assert.Empty(Service.EventLogEntries(eventLog));
+            Assert.False(File.Exists(file));
         }
 
         [Fact]
