@@ -37,7 +37,7 @@ namespace LoginReportLiteService
             public byte[] Address;
         }
 
-        [DllImport("wtsapi32.dll", EntryPoint = "WTSQuerySessionInformationW", SetLastError = true)]
+        [DllImport("wtsapi32.dll", EntryPoint = "WTSQuerySessionInformationW")]
         private static extern bool WTSQuerySessionInformation(IntPtr hServer, uint sessionId, WTS_INFO_CLASS wtsInfoClass, out IntPtr ppBuffer, out uint pBytesReturned);
 
         [DllImport("wtsapi32.dll")]

@@ -21,10 +21,6 @@ namespace COMAdmin
 
         public object GetCollection(string bstrCollName)
         {
-            if (bstrCollName != "TransientSubscriptions")
-            {
-                throw new System.NotSupportedException(bstrCollName);
-            }
             SensTypeLib.Sens.WatchEventFile();
             return new CatalogCollection();
         }

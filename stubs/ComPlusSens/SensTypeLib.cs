@@ -96,10 +96,6 @@ namespace SensTypeLib
                     }
                     using (var stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
                     {
-                        if (stream.Length < position)
-                        {
-                            position = 0;
-                        }
                         stream.Position = position;
                         var reader = new StreamReader(stream);
                         string text = reader.ReadToEnd();
