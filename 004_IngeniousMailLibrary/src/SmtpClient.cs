@@ -16,7 +16,8 @@ namespace Ingenious.MailLibrary
 {
     /// <summary>
     /// Sends one message per SendMail call over a fresh TCP connection. Protocol errors become
-    /// SmtpClientException, which SendMail turns into a false return after closing the connection.
+    /// SmtpClientException, which SendMail, like a socket or IO error, turns into a false return
+    /// after closing the connection.
     /// </summary>
     public class SmtpClient:IDisposable
     {
@@ -172,17 +173,18 @@ namespace Ingenious.MailLibrary
                 SendMailFromCommand(smtpMailMsg.From);
 
                 // Recipients may be separated by ';' or ','. Empty pieces are dropped, so
-                // "a@x;;b@y," yields two RCPT TO commands. Surrounding spaces are kept.
+                // "a@x;;b@y," yields two RCPT TO commands. Surrounding spaces are trimmed, so
+                // "a@x; b@y" names b@y.
                 var arr = smtpMailMsg.To.Split(new string[] { ";", "," }, StringSplitOptions.RemoveEmptyEntries);
                 foreach (var address in arr)
                 {
-                    SendRcptToCommand(address);
+                    SendRcptToCommand(address.Trim());
                 }
 
                 SendDataCommand(smtpMailMsg);
                 SendQuitCommand();
             }
-            catch (SmtpClientException sce)
+            catch (Exception sce)
             {
                 logger.write(LogLevel.ERROR, GetCurrentFunctionInfo(System.Reflection.MethodBase.GetCurrentMethod()), sce.Message);
 
@@ -545,9 +547,9 @@ namespace Ingenious.MailLibrary
             // headers.
             builder.Append("\r\n");                                                 //空行必要！！！
 
-            // Only lines that are exactly "." between CRLFs are doubled. A "." on the first or
-            // last line of the body is left as it is.
-            builder.Append(mail.Body.Replace("\r\n.\r\n", "\r\n..\r\n"));   //本文（本文中に . のみとなる行が存在する場合、そのドットを2重化することでSMTPサーバへDATA終了の通知と誤認させない）
+            // Every line that starts with "." gets a second dot, the first line included, so the
+            // server neither strips the dot nor reads a lone "." as the end of DATA.
+            builder.Append((mail.Body.StartsWith(".") ? "." : "") + mail.Body.Replace("\r\n.", "\r\n.."));   //本文（本文中に . のみとなる行が存在する場合、そのドットを2重化することでSMTPサーバへDATA終了の通知と誤認させない）
             builder.Append("\r\n.\r\n");                                            //改行＋ドット＋改行でDATA終了通知
 
             return builder.ToString();

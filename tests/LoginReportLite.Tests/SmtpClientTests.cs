@@ -8,7 +8,7 @@ namespace LoginReportLite.Tests
     public class SmtpClientTests
     {
         const string Subject = "ログオン通知";
-        const string Body = "本文です。\r\n.\r\n二行目";
+        const string Body = ".本文です。\r\n.\r\n二行目";
 
         static bool Send(SmtpTestServer server, SmtpProtocol protocol, SmtpAuthMethod auth, string password, string to, string log)
         {
@@ -18,6 +18,7 @@ namespace LoginReportLite.Tests
                 AuthMethod = auth, strAuthUserName = SmtpTestServer.User, strAuthPassword = password
             };
             client.SetLogFileName(log);
+            client.SetLogLevel(LogLevel.DEBUG);
             var msg = new SmtpMailMessage { From = "sender@example.jp", To = to, Subject = Subject, Body = Body };
             return client.SendMail(msg);
         }
@@ -25,9 +26,10 @@ namespace LoginReportLite.Tests
         [Fact]
         public void PlainSmtpDeliversToEveryRecipient()
         {
+            string log = Path.GetTempFileName();
             using (var server = new SmtpTestServer("smtp"))
             {
-                Assert.True(Send(server, SmtpProtocol.SMTP, SmtpAuthMethod.None, "", "a@example.jp;b@example.jp,", Path.GetTempFileName()));
+                Assert.True(Send(server, SmtpProtocol.SMTP, SmtpAuthMethod.None, "", "a@example.jp; b@example.jp,", log));
                 var received = server.NextMessage();
                 Assert.Equal("sender@example.jp", received["from"]);
                 Assert.Equal(new object[] { "a@example.jp", "b@example.jp" }, received["to"]);
@@ -36,6 +38,7 @@ namespace LoginReportLite.Tests
                 Assert.Equal("iso-2022-jp", received["charset"]);
                 Assert.Equal(Body + "\r\n", received["body"]);
             }
+            Assert.Contains("RCPT TO:<b@example.jp>", File.ReadAllText(log));
         }
 
         [Theory]
