@@ -68,11 +68,12 @@ namespace LoginReportLiteService
             // parse to Xml Document
             XmlDocument xmlDoc = new XmlDocument();
             xmlDoc.PreserveWhitespace = true;
-            xmlDoc.LoadXml(strXmlValue);
 
             // Deserialize to Object
             try
             {
+                // A file that does not decrypt gives an empty string, which LoadXml rejects.
+                xmlDoc.LoadXml(strXmlValue);
                 using (XmlNodeReader reader = new XmlNodeReader(xmlDoc.DocumentElement))
                 {
                     XmlSerializer serializer = new XmlSerializer(typeof(T));
@@ -127,11 +128,13 @@ namespace LoginReportLiteService
             // OS情報を取得するクエリ
             var queryOS = "SELECT SerialNumber FROM Win32_OperatingSystem";
             // WMI接続用のオブジェクトにクエリを渡す
-            var mosOS = new ManagementObjectSearcher(queryOS);
-            foreach (ManagementObject moOs in mosOS.Get())
+            using (var mosOS = new ManagementObjectSearcher(queryOS))
+            using (ManagementObjectCollection mocOS = mosOS.Get())
+            foreach (ManagementObject moOs in mocOS)
             {
                 // OSのシリアルを再設定
                 strProductID = (string)moOs.GetPropertyValue("SerialNumber");
+                moOs.Dispose();
             }
 
             return strProductID;
