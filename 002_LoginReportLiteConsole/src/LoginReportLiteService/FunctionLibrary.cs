@@ -161,10 +161,9 @@ namespace LoginReportLiteService
                 return strPlainString;
             }
 
-            byteData = Convert.FromBase64String(strBASE64String);
-
             try
             {
+                byteData = Convert.FromBase64String(strBASE64String);
                 using (AesCryptoServiceProvider aes = new AesCryptoServiceProvider())
                 {
                     aes.BlockSize = 128;
