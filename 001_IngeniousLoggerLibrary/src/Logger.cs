@@ -30,18 +30,17 @@ namespace Ingenious.LoggerLibrary
             this.logLevel = LogLevel.ERROR;
         }
 
-        public void write(LogLevel enumLogvel, string strPosition, string strMessage)
+        public void write(LogLevel enumLogLevel, string strPosition, string strMessage)
         {
-            DateTime curTime = DateTime.Now;
-            string strCurTime = curTime.ToString("yyyy-MM-dd HH:mm:ss");
+            string strCurTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 
-            switch (enumLogvel)
+            switch (enumLogLevel)
             {
                 case LogLevel.DEBUG:
                     // Relies on the numeric order of LogLevel: an entry is written when its level
                     // is at or above the threshold, e.g. threshold WARN (2) passes WARN and ERROR
                     // only.
-                    if ((int)LogLevel.DEBUG >= (int)this.logLevel)
+                    if (LogLevel.DEBUG >= this.logLevel)
                     {
                         // The file is opened in append mode and closed for every entry, so each
                         // line is flushed immediately at the cost of one open per write.
@@ -52,7 +51,7 @@ namespace Ingenious.LoggerLibrary
                     }
                     break;
                 case LogLevel.INFO:
-                    if ((int)LogLevel.INFO >= (int)this.logLevel)
+                    if (LogLevel.INFO >= this.logLevel)
                     {
                         using (StreamWriter sw = new StreamWriter(this.strLogFileName, true))
                         {
@@ -61,7 +60,7 @@ namespace Ingenious.LoggerLibrary
                     }
                     break;
                 case LogLevel.WARN:
-                    if ((int)LogLevel.WARN >= (int)this.logLevel)
+                    if (LogLevel.WARN >= this.logLevel)
                     {
                         using (StreamWriter sw = new StreamWriter(this.strLogFileName, true))
                         {
@@ -70,7 +69,7 @@ namespace Ingenious.LoggerLibrary
                     }
                     break;
                 case LogLevel.ERROR:
-                    if ((int)LogLevel.ERROR >= (int)this.logLevel)
+                    if (LogLevel.ERROR >= this.logLevel)
                     {
                         using (StreamWriter sw = new StreamWriter(this.strLogFileName, true))
                         {
@@ -94,7 +93,6 @@ namespace Ingenious.LoggerLibrary
             // blFirst must be decided before the StreamWriter is created, because opening in
             // append mode creates the file and File.Exists would then always be true.
             bool blFirst = false;
-            string strCurTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 
             //ファイルチェック(新規ならblFirst=true)
             if (!File.Exists(this.strLogFileName))
