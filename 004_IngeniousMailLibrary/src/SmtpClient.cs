@@ -84,9 +84,7 @@ namespace Ingenious.MailLibrary
             logger = new Logger();
             // ApplicationBase normally ends with a separator, so the file name is appended without
             // one.
-            string appdir = AppDomain.CurrentDomain.SetupInformation.ApplicationBase;
-            string logfilename = appdir + Constants.DEFAULT_SYSTEMLOG_FILENAME;
-            logger.strLogFileName = logfilename;
+            logger.strLogFileName = AppDomain.CurrentDomain.SetupInformation.ApplicationBase + Constants.DEFAULT_SYSTEMLOG_FILENAME;
             // Only errors are written until SetLogLevel lowers the level; the protocol trace is
             // logged at the debug level.
             logger.logLevel = LogLevel.ERROR;
