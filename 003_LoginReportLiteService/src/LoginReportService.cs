@@ -33,7 +33,7 @@ namespace LoginReportLiteService
                 xmlConfig.config.strInstallTimeStamp = strTimeStamp;
                 xmlConfig.config.strProductID = Constants.PRODUCT_ID;
                 xmlConfig.config.strVersion = Constants.PRODUCT_VERSION;
-                xmlConfig.config.eumSystemlogLevel = Constants.DEFAULT_SYSTEMLOG_LOGLEVEL;
+                xmlConfig.config.enumSystemLogLevel = Constants.DEFAULT_SYSTEMLOG_LOGLEVEL;
                 xmlConfig.config.intNotificationMethod = 0;
                 xmlConfig.config.intNotificationEvent = 0;
                 xmlConfig.eventLogConfig.strEventLogFileName = Path.Combine(strLogDirectory, Constants.DEFAULT_EVENTLOGFILE_FILENAME);

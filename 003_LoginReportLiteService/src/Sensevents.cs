@@ -124,8 +124,8 @@ namespace LoginReportLiteService
                 string strLogFile = System.IO.Path.Combine(strApplicationBase, "Logs\\LoginReportLite.log");
                 logger = new Ingenious.LoggerLibrary.Logger();
                 logger.strLogFileName = strLogFile;
-                logger.logLevel = xmlData.config.eumSystemlogLevel;
-                funcLib.SetLogLevel(xmlData.config.eumSystemlogLevel);
+                logger.logLevel = xmlData.config.enumSystemLogLevel;
+                funcLib.SetLogLevel(xmlData.config.enumSystemLogLevel);
             }
             /// <summary>
             /// Bit 0 (value 1) of intNotificationEvent enables this event. For example,
@@ -443,8 +443,8 @@ namespace LoginReportLiteService
                 string strLogFile = System.IO.Path.Combine(strApplicationBase, "Logs\\LoginReportLite.log");
                 logger = new Ingenious.LoggerLibrary.Logger();
                 logger.strLogFileName = strLogFile;
-                logger.logLevel = xmlData.config.eumSystemlogLevel;
-                funcLib.SetLogLevel(xmlData.config.eumSystemlogLevel);
+                logger.logLevel = xmlData.config.enumSystemLogLevel;
+                funcLib.SetLogLevel(xmlData.config.enumSystemLogLevel);
             }
             /// <summary>
             /// Bit 4 (value 16) of intNotificationEvent enables this event.

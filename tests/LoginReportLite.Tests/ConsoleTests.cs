@@ -44,7 +44,7 @@ namespace LoginReportLite.Tests
             {
                 c.config.intNotificationMethod = method;
                 c.config.intNotificationEvent = events;
-                c.config.eumSystemlogLevel = level;
+                c.config.enumSystemLogLevel = level;
                 c.eventLogConfig.strEventLogFileName = "/tmp/events.log";
                 c.eventLogConfig.strEventLogDemiliter = "\t";
             });
@@ -92,7 +92,7 @@ namespace LoginReportLite.Tests
             var after = new FunctionLibrary().ReadConfig<xmlLoginReportLiteConfig>(Service.ConfigFile);
             Assert.Equal(2, after.config.intNotificationMethod);
             Assert.Equal(16 | 128, after.config.intNotificationEvent);
-            Assert.Equal(LogLevel.ERROR, after.config.eumSystemlogLevel);
+            Assert.Equal(LogLevel.ERROR, after.config.enumSystemLogLevel);
             Assert.Equal("/tmp/other.log", after.eventLogConfig.strEventLogFileName);
             Assert.Equal(";", after.eventLogConfig.strEventLogDemiliter);
             Assert.Equal("mail.example.jp", after.smtpMailConfig.strSmtpServer);

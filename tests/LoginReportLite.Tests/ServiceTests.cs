@@ -84,7 +84,7 @@ namespace LoginReportLite.Tests
             Assert.True(Directory.Exists(Path.Combine(Service.BaseDir, "Logs")));
             Assert.Equal("LoginReportLiteService", config.config.strProductID);
             Assert.Equal("2.0.0", config.config.strVersion);
-            Assert.Equal(LogLevel.INFO, config.config.eumSystemlogLevel);
+            Assert.Equal(LogLevel.INFO, config.config.enumSystemLogLevel);
             Assert.Equal(0, config.config.intNotificationMethod);
             Assert.Equal(0, config.config.intNotificationEvent);
             Assert.Equal(Path.Combine(Service.BaseDir, "Logs", "Event.log"), config.eventLogConfig.strEventLogFileName);

@@ -57,7 +57,7 @@ namespace LoginReportLiteConsole
             int intNotificationMode = xmlConfig.config.intNotificationMethod;
             int intNotificationEvent = xmlConfig.config.intNotificationEvent;
 
-            LogLevel systemLogLevel = xmlConfig.config.eumSystemlogLevel;
+            LogLevel systemLogLevel = xmlConfig.config.enumSystemLogLevel;
             // Method bits: event log 1, mail 2, file 4. For example, 5 checks event log and file
             // but leaves mail clear.
             if ((intNotificationMode & 1) != 0)
@@ -258,7 +258,7 @@ namespace LoginReportLiteConsole
             // The combo items were inserted in order DEBUG, INFORMATION, WARNING, ERROR, and the
             // index is cast straight to LogLevel, so that item order must match the enum's numeric
             // order. With no item selected, SelectedIndex is -1 and is cast as it stands.
-            xmlConfig.config.eumSystemlogLevel = (LogLevel)intSelectedindex;
+            xmlConfig.config.enumSystemLogLevel = (LogLevel)intSelectedindex;
 
 
             // The whole object is written back to the same path that was resolved at load, so Load

@@ -98,9 +98,8 @@ namespace LoginReportLiteService
                 var serializer = new XmlSerializer(typeof(T));
                 using (MemoryStream buffer = new MemoryStream())
                 {
-                    var enc = System.Text.Encoding.UTF8;
                     serializer.Serialize(buffer, config);
-                    strXmlValue = enc.GetString(buffer.GetBuffer(), 0, (int)buffer.Length);
+                    strXmlValue = Encoding.UTF8.GetString(buffer.GetBuffer(), 0, (int)buffer.Length);
                 }
             }
             catch (Exception e)
@@ -298,9 +297,9 @@ namespace LoginReportLiteService
 
             logger.write(LogLevel.DEBUG, GetCurrentFunctionInfo(MethodBase.GetCurrentMethod()), config.eventLogConfig.strEventLogFileName);
 
-            Logger loggger = new Logger();
-            loggger.strLogFileName = config.eventLogConfig.strEventLogFileName;
-            loggger.logLevel = LogLevel.INFO;
+            Logger eventLogger = new Logger();
+            eventLogger.strLogFileName = config.eventLogConfig.strEventLogFileName;
+            eventLogger.logLevel = LogLevel.INFO;
 
             string strHeader = "TimeStamp" + config.eventLogConfig.strEventLogDemiliter 
                              + "Event" + config.eventLogConfig.strEventLogDemiliter
@@ -329,7 +328,7 @@ namespace LoginReportLiteService
             strMessage.Append(notificationEvent.strClientProtocol + config.eventLogConfig.strEventLogDemiliter);
             strMessage.Append(notificationEvent.strConnectState);
 
-            loggger.Message(strHeader, strMessage.ToString());
+            eventLogger.Message(strHeader, strMessage.ToString());
 
             return true;
         }
@@ -373,7 +372,7 @@ namespace LoginReportLiteService
 
             SmtpClient client = new SmtpClient();
             client.SetLogFileName(m_strSystemLogFileName);
-            client.SetLogLevel(config.config.eumSystemlogLevel);
+            client.SetLogLevel(config.config.enumSystemLogLevel);
             client.strSmtpServer = config.smtpMailConfig.strSmtpServer;
             client.intSmtpPort = config.smtpMailConfig.intSmtpPort;
             client.smtpProtocol = config.smtpMailConfig.smtpProtocol;

@@ -39,7 +39,7 @@ namespace LoginReportLiteService
             }
 
             [XmlElement("SystemLogLevel")]
-            public LogLevel eumSystemlogLevel
+            public LogLevel enumSystemLogLevel
             {
                 get;
                 set;
