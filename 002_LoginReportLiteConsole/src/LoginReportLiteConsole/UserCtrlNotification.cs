@@ -54,13 +54,13 @@ namespace LoginReportLiteConsole
             LoginReportLiteService.xmlLoginReportLiteConfig xmlConfig = 
                 fl.ReadConfig<LoginReportLiteService.xmlLoginReportLiteConfig>(strConfigFileName);
 
-            int intNotificationMode = xmlConfig.config.intNotificationMethod;
+            int intNotificationMethod = xmlConfig.config.intNotificationMethod;
             int intNotificationEvent = xmlConfig.config.intNotificationEvent;
 
             LogLevel systemLogLevel = xmlConfig.config.enumSystemLogLevel;
             // Method bits: event log 1, mail 2, file 4. For example, 5 checks event log and file
             // but leaves mail clear.
-            if ((intNotificationMode & 1) != 0)
+            if ((intNotificationMethod & LoginReportLiteService.Constants.REPORT_METHOD_EVENTLOG) != 0)
             {
                 chkbNotificationEvent.Checked = true;
             }
@@ -68,7 +68,7 @@ namespace LoginReportLiteConsole
             {
                 chkbNotificationEvent.Checked = false;
             }
-            if ((intNotificationMode & 2) != 0)
+            if ((intNotificationMethod & LoginReportLiteService.Constants.REPORT_METHOD_MAIL) != 0)
             {
                 chkbNotificationMail.Checked = true;
             }
@@ -76,7 +76,7 @@ namespace LoginReportLiteConsole
             {
                 chkbNotificationMail.Checked = false;
             }
-            if ((intNotificationMode & 4) != 0)
+            if ((intNotificationMethod & LoginReportLiteService.Constants.REPORT_METHOD_FILE) != 0)
             {
                 chkbNotificationFile.Checked = true;
             }
@@ -87,7 +87,7 @@ namespace LoginReportLiteConsole
             // Event bits: lock 1, unlock 2, screen saver start 4, stop 8, logon 16, logoff 32,
             // disconnect 64, reconnect 128. Apply must add the same values, or a saved choice will
             // show up under another box on the next load.
-            if ((intNotificationEvent & 16) != 0)
+            if ((intNotificationEvent & LoginReportLiteService.Constants.REPORT_EVENT_LOGON) != 0)
             {
                 chkbEventLogon.Checked = true;
             }
@@ -95,7 +95,7 @@ namespace LoginReportLiteConsole
             {
                 chkbEventLogon.Checked = false;
             }
-            if ((intNotificationEvent & 32) != 0)
+            if ((intNotificationEvent & LoginReportLiteService.Constants.REPORT_EVENT_LOGOFF) != 0)
             {
                 chkbEventLogoff.Checked = true;
             }
@@ -103,7 +103,7 @@ namespace LoginReportLiteConsole
             {
                 chkbEventLogoff.Checked = false;
             }
-            if ((intNotificationEvent & 64) != 0)
+            if ((intNotificationEvent & LoginReportLiteService.Constants.REPORT_EVENT_SESSIONDISCONNECT) != 0)
             {
                 chkbEventSessionDisconnect.Checked = true;
             }
@@ -111,7 +111,7 @@ namespace LoginReportLiteConsole
             {
                 chkbEventSessionDisconnect.Checked = false;
             }
-            if ((intNotificationEvent & 128) != 0)
+            if ((intNotificationEvent & LoginReportLiteService.Constants.REPORT_EVENT_SESSIONRECONNECT) != 0)
             {
                 chkbEventSessionReconnect.Checked = true;
             }
@@ -119,7 +119,7 @@ namespace LoginReportLiteConsole
             {
                 chkbEventSessionReconnect.Checked = false;
             }
-            if ((intNotificationEvent & 1) != 0)
+            if ((intNotificationEvent & LoginReportLiteService.Constants.REPORT_EVENT_DISPLAYLOCK) != 0)
             {
                 chkbEventDisplayLock.Checked = true;
             }
@@ -127,7 +127,7 @@ namespace LoginReportLiteConsole
             {
                 chkbEventDisplayLock.Checked = false;
             }
-            if ((intNotificationEvent & 2) != 0)
+            if ((intNotificationEvent & LoginReportLiteService.Constants.REPORT_EVENT_DISPLAYUNLOCK) != 0)
             {
                 chkbEventDisplayUnlock.Checked = true;
             }
@@ -135,7 +135,7 @@ namespace LoginReportLiteConsole
             {
                 chkbEventDisplayUnlock.Checked = false;
             }
-            if ((intNotificationEvent & 4) != 0)
+            if ((intNotificationEvent & LoginReportLiteService.Constants.REPORT_EVENT_STARTSCREENSAVER) != 0)
             {
                 chkbEventStartScreenSaver.Checked = true;
             }
@@ -143,7 +143,7 @@ namespace LoginReportLiteConsole
             {
                 chkbEventStartScreenSaver.Checked = false;
             }
-            if ((intNotificationEvent & 8) != 0)
+            if ((intNotificationEvent & LoginReportLiteService.Constants.REPORT_EVENT_STOPSCREENSAVER) != 0)
             {
                 chkbEventStopScreenSaver.Checked = true;
             }
@@ -201,15 +201,15 @@ namespace LoginReportLiteConsole
             int intNotificationMethod = 0;
             if (chkbNotificationEvent.Checked == true)
             {
-                intNotificationMethod += 1;
+                intNotificationMethod += LoginReportLiteService.Constants.REPORT_METHOD_EVENTLOG;
             }
             if (chkbNotificationMail.Checked == true)
             {
-                intNotificationMethod += 2;
+                intNotificationMethod += LoginReportLiteService.Constants.REPORT_METHOD_MAIL;
             }
             if (chkbNotificationFile.Checked == true)
             {
-                intNotificationMethod += 4;
+                intNotificationMethod += LoginReportLiteService.Constants.REPORT_METHOD_FILE;
             }
             xmlConfig.config.intNotificationMethod = intNotificationMethod;
 
@@ -217,35 +217,35 @@ namespace LoginReportLiteConsole
             int intNotificationEvent = 0;
             if (chkbEventLogon.Checked == true)
             {
-                intNotificationEvent += 16;
+                intNotificationEvent += LoginReportLiteService.Constants.REPORT_EVENT_LOGON;
             }
             if (chkbEventLogoff.Checked == true)
             {
-                intNotificationEvent += 32;
+                intNotificationEvent += LoginReportLiteService.Constants.REPORT_EVENT_LOGOFF;
             }
             if (chkbEventSessionDisconnect.Checked == true)
             {
-                intNotificationEvent += 64;
+                intNotificationEvent += LoginReportLiteService.Constants.REPORT_EVENT_SESSIONDISCONNECT;
             }
             if (chkbEventSessionReconnect.Checked == true)
             {
-                intNotificationEvent += 128;
+                intNotificationEvent += LoginReportLiteService.Constants.REPORT_EVENT_SESSIONRECONNECT;
             }
             if (chkbEventDisplayLock.Checked == true)
             {
-                intNotificationEvent += 1;
+                intNotificationEvent += LoginReportLiteService.Constants.REPORT_EVENT_DISPLAYLOCK;
             }
             if (chkbEventDisplayUnlock.Checked == true)
             {
-                intNotificationEvent += 2;
+                intNotificationEvent += LoginReportLiteService.Constants.REPORT_EVENT_DISPLAYUNLOCK;
             }
             if (chkbEventStartScreenSaver.Checked == true)
             {
-                intNotificationEvent += 4;
+                intNotificationEvent += LoginReportLiteService.Constants.REPORT_EVENT_STARTSCREENSAVER;
             }
             if (chkbEventStopScreenSaver.Checked == true)
             {
-                intNotificationEvent += 8;
+                intNotificationEvent += LoginReportLiteService.Constants.REPORT_EVENT_STOPSCREENSAVER;
             }
             xmlConfig.config.intNotificationEvent = intNotificationEvent;
 
@@ -253,12 +253,10 @@ namespace LoginReportLiteConsole
             xmlConfig.eventLogConfig.strEventLogFileName = txtbEventFileName.Text;
             xmlConfig.eventLogConfig.strEventLogDemiliter = txtbEventFileDemiliter.Text;
 
-            int intSelectedindex = 0;
-            intSelectedindex = cmbSystemLogLevel.SelectedIndex;
             // The combo items were inserted in order DEBUG, INFORMATION, WARNING, ERROR, and the
             // index is cast straight to LogLevel, so that item order must match the enum's numeric
             // order. With no item selected, SelectedIndex is -1 and is cast as it stands.
-            xmlConfig.config.enumSystemLogLevel = (LogLevel)intSelectedindex;
+            xmlConfig.config.enumSystemLogLevel = (LogLevel)cmbSystemLogLevel.SelectedIndex;
 
 
             // The whole object is written back to the same path that was resolved at load, so Load
