@@ -137,12 +137,11 @@ namespace LoginReportLiteService
                 // Re-read per event so that edits to config.xml take effect on the next event.
                 xmlLoginReportLiteConfig xmlData = funcLib.ReadConfig<xmlLoginReportLiteConfig>(strConfigFileName);
                 // イベントの監視チェック
-                if ((xmlData.config.intNotificationEvent & 1) == 0)
+                if ((xmlData.config.intNotificationEvent & Constants.REPORT_EVENT_DISPLAYLOCK) == 0)
                     return;   // SensDisplayLockのイベントを監視しない設定である場合(0ビット目が「0」に設定されている場合)は、return
                 NotificationEvent arg = new NotificationEvent();
                 // Local time with no zone offset.
-                string strTimeStamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                arg.strTimeStamp = strTimeStamp;
+                arg.strTimeStamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 arg.strEventType = SensLogonEventType.DisplayLock.ToString().ToUpper();
                 char[] delimiter = { '\\' };
                 string[] sArray = bstrUserName.Split(delimiter);
@@ -159,7 +158,7 @@ namespace LoginReportLiteService
                 arg.strClientAddress = "N/A";    // 同上
                 // The method bits are independent. For example, intNotificationMethod = 5 writes
                 // to the event log and the file but sends no mail, and 0 reports nothing.
-                if ((xmlData.config.intNotificationMethod & 1) != 0)
+                if ((xmlData.config.intNotificationMethod & Constants.REPORT_METHOD_EVENTLOG) != 0)
                 {
                     System.Text.StringBuilder sb = new System.Text.StringBuilder();
                     sb.Append("An following event occured.\r\n");
@@ -181,12 +180,12 @@ namespace LoginReportLiteService
                          (int)SensLogonEventType.DisplayLock);
                 }
                 // イベントファイル出力要求がある場合
-                if ((xmlData.config.intNotificationMethod & 4) != 0)
+                if ((xmlData.config.intNotificationMethod & Constants.REPORT_METHOD_FILE) != 0)
                 {
                     funcLib.WriteFileEventMsg(arg);
                 }
                 // Email通知要求がある場合
-                if ((xmlData.config.intNotificationMethod & 2) != 0)
+                if ((xmlData.config.intNotificationMethod & Constants.REPORT_METHOD_MAIL) != 0)
                 {
                     // SendEventMail reports failure by returning false. The result is only logged,
                     // and the event is not retried.
@@ -212,11 +211,10 @@ namespace LoginReportLiteService
             {
                 xmlLoginReportLiteConfig xmlData = funcLib.ReadConfig<xmlLoginReportLiteConfig>(strConfigFileName);
                 // イベントの監視チェック
-                if ((xmlData.config.intNotificationEvent & 2) == 0)
+                if ((xmlData.config.intNotificationEvent & Constants.REPORT_EVENT_DISPLAYUNLOCK) == 0)
                     return;   // SensDisplayUnlockのイベントを監視しない設定である場合(1ビット目が「0」に設定されている場合)は、return
                 NotificationEvent arg = new NotificationEvent();
-                string strTimeStamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                arg.strTimeStamp = strTimeStamp;
+                arg.strTimeStamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 arg.strEventType = SensLogonEventType.DisplayUnLock.ToString().ToUpper();
                 char[] delimiter = { '\\' };
                 string[] sArray = bstrUserName.Split(delimiter);
@@ -230,7 +228,7 @@ namespace LoginReportLiteService
                 arg.strClientProtocol = "N/A";    // 同上
                 arg.strClientName = "Console";  // SensDisplayUnlockは常にLocal Consoleからのイベントであるため、「Console」を設定
                 arg.strClientAddress = "N/A";    // 同上
-                if ((xmlData.config.intNotificationMethod & 1) != 0)
+                if ((xmlData.config.intNotificationMethod & Constants.REPORT_METHOD_EVENTLOG) != 0)
                 {
                     System.Text.StringBuilder sb = new System.Text.StringBuilder();
                     sb.Append("An following event occured.\r\n");
@@ -250,12 +248,12 @@ namespace LoginReportLiteService
                          (int)SensLogonEventType.DisplayUnLock);
                 }
                 // イベントファイル出力要求がある場合
-                if ((xmlData.config.intNotificationMethod & 4) != 0)
+                if ((xmlData.config.intNotificationMethod & Constants.REPORT_METHOD_FILE) != 0)
                 {
                     funcLib.WriteFileEventMsg(arg);
                 }
                 // Email通知要求がある場合
-                if ((xmlData.config.intNotificationMethod & 2) != 0)
+                if ((xmlData.config.intNotificationMethod & Constants.REPORT_METHOD_MAIL) != 0)
                 {
                     if (funcLib.SendEventMail(arg))
                     {
@@ -279,11 +277,10 @@ namespace LoginReportLiteService
             {
                 xmlLoginReportLiteConfig xmlData = funcLib.ReadConfig<xmlLoginReportLiteConfig>(strConfigFileName);
                 // イベントの監視チェック
-                if ((xmlData.config.intNotificationEvent & 4) == 0)
+                if ((xmlData.config.intNotificationEvent & Constants.REPORT_EVENT_STARTSCREENSAVER) == 0)
                     return;   // SensStartScreenSaverのイベントを監視しない設定である場合(2ビット目が「0」に設定されている場合)は、return
                 NotificationEvent arg = new NotificationEvent();
-                string strTimeStamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                arg.strTimeStamp = strTimeStamp;
+                arg.strTimeStamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 arg.strEventType = SensLogonEventType.StartScreenSaver.ToString().ToUpper();
                 char[] delimiter = { '\\' };
                 string[] sArray = bstrUserName.Split(delimiter);
@@ -297,7 +294,7 @@ namespace LoginReportLiteService
                 arg.strClientProtocol = "N/A";    // 同上
                 arg.strClientName = "Console";  // SensStartScreenSaverは常にLocal Consoleからのイベントであるため、「Console」を設定
                 arg.strClientAddress = "N/A";    // 同上
-                if ((xmlData.config.intNotificationMethod & 1) != 0)
+                if ((xmlData.config.intNotificationMethod & Constants.REPORT_METHOD_EVENTLOG) != 0)
                 {
                     System.Text.StringBuilder sb = new System.Text.StringBuilder();
                     sb.Append("An following event occured.\r\n");
@@ -317,12 +314,12 @@ namespace LoginReportLiteService
                          (int)SensLogonEventType.StartScreenSaver);
                 }
                 // イベントファイル出力要求がある場合
-                if ((xmlData.config.intNotificationMethod & 4) != 0)
+                if ((xmlData.config.intNotificationMethod & Constants.REPORT_METHOD_FILE) != 0)
                 {
                     funcLib.WriteFileEventMsg(arg);
                 }
                 // Email通知要求がある場合
-                if ((xmlData.config.intNotificationMethod & 2) != 0)
+                if ((xmlData.config.intNotificationMethod & Constants.REPORT_METHOD_MAIL) != 0)
                 {
                     if (funcLib.SendEventMail(arg))
                     {
@@ -346,11 +343,10 @@ namespace LoginReportLiteService
             {
                 xmlLoginReportLiteConfig xmlData = funcLib.ReadConfig<xmlLoginReportLiteConfig>(strConfigFileName);
                 // イベントの監視チェック
-                if ((xmlData.config.intNotificationEvent & 8) == 0)
+                if ((xmlData.config.intNotificationEvent & Constants.REPORT_EVENT_STOPSCREENSAVER) == 0)
                     return;   // SensStopScreenSaverのイベントを監視しない設定である場合(3ビット目が「0」に設定されている場合)は、return
                 NotificationEvent arg = new NotificationEvent();
-                string strTimeStamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                arg.strTimeStamp = strTimeStamp;
+                arg.strTimeStamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 arg.strEventType = SensLogonEventType.StopScreenSaver.ToString().ToUpper();
                 char[] delimiter = { '\\' };
                 string[] sArray = bstrUserName.Split(delimiter);
@@ -364,7 +360,7 @@ namespace LoginReportLiteService
                 arg.strClientProtocol = "N/A";    // 同上
                 arg.strClientName = "Console";  // SensStopScreenSaverは常にLocal Consoleからのイベントであるため、「Console」を設定
                 arg.strClientAddress = "N/A";    // 同上
-                if ((xmlData.config.intNotificationMethod & 1) != 0)
+                if ((xmlData.config.intNotificationMethod & Constants.REPORT_METHOD_EVENTLOG) != 0)
                 {
                     System.Text.StringBuilder sb = new System.Text.StringBuilder();
                     sb.Append("An following event occured.\r\n");
@@ -384,12 +380,12 @@ namespace LoginReportLiteService
                          (int)SensLogonEventType.StopScreenSaver);
                 }
                 // イベントファイル出力要求がある場合
-                if ((xmlData.config.intNotificationMethod & 4) != 0)
+                if ((xmlData.config.intNotificationMethod & Constants.REPORT_METHOD_FILE) != 0)
                 {
                     funcLib.WriteFileEventMsg(arg);
                 }
                 // Email通知要求がある場合
-                if ((xmlData.config.intNotificationMethod & 2) != 0)
+                if ((xmlData.config.intNotificationMethod & Constants.REPORT_METHOD_MAIL) != 0)
                 {
                     if (funcLib.SendEventMail(arg))
                     {
@@ -453,11 +449,10 @@ namespace LoginReportLiteService
             {
                 xmlLoginReportLiteConfig xmlData = funcLib.ReadConfig<xmlLoginReportLiteConfig>(strConfigFileName);
                 // イベントの監視チェック
-                if ((xmlData.config.intNotificationEvent & 16) == 0)
+                if ((xmlData.config.intNotificationEvent & Constants.REPORT_EVENT_LOGON) == 0)
                     return;   // SensLogonイベントを監視しない設定である場合(4ビット目が「0」に設定されている場合)は、return
                 NotificationEvent arg = new NotificationEvent();
-                string strTimeStamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                arg.strTimeStamp = strTimeStamp;
+                arg.strTimeStamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 arg.strEventType = SensLogonEventType.Logon.ToString().ToUpper();
                 char[] delimiter = { '\\' };
                 string[] sArray = bstrUserName.Split(delimiter);
@@ -473,7 +468,7 @@ namespace LoginReportLiteService
                 arg.strClientProtocol = SessionInfo.GetWTSClientProtocolType(dwSessionId);
                 arg.strClientName = SessionInfo.GetWTSClientName(dwSessionId);
                 arg.strClientAddress = SessionInfo.GetWTSClientAddress(dwSessionId);
-                if ((xmlData.config.intNotificationMethod & 1) != 0)
+                if ((xmlData.config.intNotificationMethod & Constants.REPORT_METHOD_EVENTLOG) != 0)
                 {
                     System.Text.StringBuilder sb = new System.Text.StringBuilder();
                     sb.Append("An following event occured.\r\n");
@@ -493,12 +488,12 @@ namespace LoginReportLiteService
                          (int)SensLogonEventType.Logon);
                 }
                 // イベントファイル出力要求がある場合
-                if ((xmlData.config.intNotificationMethod & 4) != 0)
+                if ((xmlData.config.intNotificationMethod & Constants.REPORT_METHOD_FILE) != 0)
                 {
                     funcLib.WriteFileEventMsg(arg);
                 }
                 // Email通知要求がある場合
-                if ((xmlData.config.intNotificationMethod & 2) != 0)
+                if ((xmlData.config.intNotificationMethod & Constants.REPORT_METHOD_MAIL) != 0)
                 {
                     if (funcLib.SendEventMail(arg))
                     {
@@ -522,11 +517,10 @@ namespace LoginReportLiteService
             {
                 xmlLoginReportLiteConfig xmlData = funcLib.ReadConfig<xmlLoginReportLiteConfig>(strConfigFileName);
                 // イベントの監視チェック
-                if ((xmlData.config.intNotificationEvent & 32) == 0)
+                if ((xmlData.config.intNotificationEvent & Constants.REPORT_EVENT_LOGOFF) == 0)
                     return;   // SensLogoffイベントを監視しない設定である場合(5ビット目が「0」に設定されている場合)は、return
                 NotificationEvent arg = new NotificationEvent();
-                string strTimeStamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                arg.strTimeStamp = strTimeStamp;
+                arg.strTimeStamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 arg.strEventType = SensLogonEventType.Logoff.ToString().ToUpper();
                 char[] delimiter = { '\\' };
                 string[] sArray = bstrUserName.Split(delimiter);
@@ -540,7 +534,7 @@ namespace LoginReportLiteService
                 arg.strClientProtocol = SessionInfo.GetWTSClientProtocolType(dwSessionId);
                 arg.strClientName = SessionInfo.GetWTSClientName(dwSessionId);
                 arg.strClientAddress = SessionInfo.GetWTSClientAddress(dwSessionId);
-                if ((xmlData.config.intNotificationMethod & 1) != 0)
+                if ((xmlData.config.intNotificationMethod & Constants.REPORT_METHOD_EVENTLOG) != 0)
                 {
                     System.Text.StringBuilder sb = new System.Text.StringBuilder();
                     sb.Append("An following event occured.\r\n");
@@ -560,12 +554,12 @@ namespace LoginReportLiteService
                          (int)SensLogonEventType.Logoff);
                 }
                 // イベントファイル出力要求がある場合
-                if ((xmlData.config.intNotificationMethod & 4) != 0)
+                if ((xmlData.config.intNotificationMethod & Constants.REPORT_METHOD_FILE) != 0)
                 {
                     funcLib.WriteFileEventMsg(arg);
                 }
                 // Email通知要求がある場合
-                if ((xmlData.config.intNotificationMethod & 2) != 0)
+                if ((xmlData.config.intNotificationMethod & Constants.REPORT_METHOD_MAIL) != 0)
                 {
                     if (funcLib.SendEventMail(arg))
                     {
@@ -589,11 +583,10 @@ namespace LoginReportLiteService
             {
                 xmlLoginReportLiteConfig xmlData = funcLib.ReadConfig<xmlLoginReportLiteConfig>(strConfigFileName);
                 // イベントの監視チェック
-                if ((xmlData.config.intNotificationEvent & 64) == 0)
+                if ((xmlData.config.intNotificationEvent & Constants.REPORT_EVENT_SESSIONDISCONNECT) == 0)
                     return;   // SessionDisconnectイベントを監視しない設定である場合(6ビット目が「0」に設定されている場合)は、return
                 NotificationEvent arg = new NotificationEvent();
-                string strTimeStamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                arg.strTimeStamp = strTimeStamp;
+                arg.strTimeStamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 arg.strEventType = SensLogonEventType.SessionDisconnect.ToString().ToUpper();
                 char[] delimiter = { '\\' };
                 string[] sArray = bstrUserName.Split(delimiter);
@@ -607,7 +600,7 @@ namespace LoginReportLiteService
                 arg.strClientProtocol = SessionInfo.GetWTSClientProtocolType(dwSessionId);
                 arg.strClientName = SessionInfo.GetWTSClientName(dwSessionId);
                 arg.strClientAddress = SessionInfo.GetWTSClientAddress(dwSessionId);
-                if ((xmlData.config.intNotificationMethod & 1) != 0)
+                if ((xmlData.config.intNotificationMethod & Constants.REPORT_METHOD_EVENTLOG) != 0)
                 {
                     System.Text.StringBuilder sb = new System.Text.StringBuilder();
                     sb.Append("An following event occured.\r\n");
@@ -627,12 +620,12 @@ namespace LoginReportLiteService
                          (int)SensLogonEventType.SessionDisconnect);
                 }
                 // イベントファイル出力要求がある場合
-                if ((xmlData.config.intNotificationMethod & 4) != 0)
+                if ((xmlData.config.intNotificationMethod & Constants.REPORT_METHOD_FILE) != 0)
                 {
                     funcLib.WriteFileEventMsg(arg);
                 }
                 // Email通知要求がある場合
-                if ((xmlData.config.intNotificationMethod & 2) != 0)
+                if ((xmlData.config.intNotificationMethod & Constants.REPORT_METHOD_MAIL) != 0)
                 {
                     if (funcLib.SendEventMail(arg))
                     {
@@ -656,11 +649,10 @@ namespace LoginReportLiteService
             {
                 xmlLoginReportLiteConfig xmlData = funcLib.ReadConfig<xmlLoginReportLiteConfig>(strConfigFileName);
                 // イベントの監視チェック
-                if ((xmlData.config.intNotificationEvent & 128) == 0)
+                if ((xmlData.config.intNotificationEvent & Constants.REPORT_EVENT_SESSIONRECONNECT) == 0)
                     return;   // SessionReconnectイベントを監視しない設定である場合(7ビット目が「0」に設定されている場合)は、return
                 NotificationEvent arg = new NotificationEvent();
-                string strTimeStamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                arg.strTimeStamp = strTimeStamp;
+                arg.strTimeStamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 arg.strEventType = SensLogonEventType.SessionReconnect.ToString().ToUpper();
                 char[] delimiter = { '\\' };
                 string[] sArray = bstrUserName.Split(delimiter);
@@ -674,7 +666,7 @@ namespace LoginReportLiteService
                 arg.strClientProtocol = SessionInfo.GetWTSClientProtocolType(dwSessionId);
                 arg.strClientName = SessionInfo.GetWTSClientName(dwSessionId);
                 arg.strClientAddress = SessionInfo.GetWTSClientAddress(dwSessionId);
-                if ((xmlData.config.intNotificationMethod & 1) != 0)
+                if ((xmlData.config.intNotificationMethod & Constants.REPORT_METHOD_EVENTLOG) != 0)
                 {
                     System.Text.StringBuilder sb = new System.Text.StringBuilder();
                     sb.Append("An following event occured.\r\n");
@@ -694,12 +686,12 @@ namespace LoginReportLiteService
                          (int)SensLogonEventType.SessionReconnect);
                 }
                 // イベントファイル出力要求がある場合
-                if ((xmlData.config.intNotificationMethod & 4) != 0)
+                if ((xmlData.config.intNotificationMethod & Constants.REPORT_METHOD_FILE) != 0)
                 {
                     funcLib.WriteFileEventMsg(arg);
                 }
                 // Email通知要求がある場合
-                if ((xmlData.config.intNotificationMethod & 2) != 0)
+                if ((xmlData.config.intNotificationMethod & Constants.REPORT_METHOD_MAIL) != 0)
                 {
                     if (funcLib.SendEventMail(arg))
                     {
