@@ -672,10 +672,10 @@ namespace Ingenious.MailLibrary
         {
             string strCramMd5Response;
 
-            byte[] bytKey = Convert.FromBase64String(strChallenge);
+            byte[] bytChallenge = Convert.FromBase64String(strChallenge);
             // The password is used as the HMAC-MD5 key over the decoded challenge bytes.
             HMAC md5 = new HMACMD5(Encoding.UTF8.GetBytes(strPassword));
-            byte[] bytHash = md5.ComputeHash(bytKey);
+            byte[] bytHash = md5.ComputeHash(bytChallenge);
             md5.Clear();
 
             // The result is "user " plus the digest in lowercase hex (32 characters), then
